@@ -152,9 +152,8 @@ public class CityGenerator : MonoBehaviour
             result = this.rects[i].IntersectsWith(r);
         }
 
-        // This assignment replaces the intersection result, so acceptance depends only on both
-        // corners lying inside mapLimits.
-        result = this.mapLimits.Contains(new System.Drawing.Point(r.Left, r.Top)) && this.mapLimits.Contains(new System.Drawing.Point(r.Right, r.Bottom));
+        // Accepted only when it overlaps an earlier rectangle and both corners lie inside mapLimits.
+        result = result && this.mapLimits.Contains(new System.Drawing.Point(r.Left, r.Top)) && this.mapLimits.Contains(new System.Drawing.Point(r.Right, r.Bottom));
 
         if (result)
         {

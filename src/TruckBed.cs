@@ -27,7 +27,7 @@ public class TruckBed : MonoBehaviour
 
 		for (int i = 0; i < GameController.instance.amountOfFurniture; i++)
 		{
-			pieces.Add(Instantiate(furniturePrefab, transform.position + new Vector3(0, 1 + i, 0), Quaternion.identity, transform));
+			pieces.Add(Instantiate(furniturePrefab, transform.position + new Vector3(0, 1, 0), Quaternion.identity, transform));
 		}
 		GameController.instance.StartNewDelivary();
 		GameController.instance.SetAllPickupHighlights(false);

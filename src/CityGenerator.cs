@@ -81,6 +81,9 @@ public class CityGenerator : MonoBehaviour
     private void GenerateCity()
     {
         this.InitialiseMatrix();
+        // Generating again starts from no outlines and no start point.
+        this.rects.Clear();
+        this.startingPoint = Vector3.zero;
 
         // The limits start at -1 so rectangles touching the grid edge still pass the containment
         // test.
@@ -386,6 +389,18 @@ public class CityGenerator : MonoBehaviour
     {
         // One counter per block of the 4x4 grid, indexed x * 4 + y.
         int[] citySectorMatrix = Enumerable.Repeat(0, 16).ToArray();
+
+        // A block with no street cell beside a free cell could never take an area, so it counts as full.
+        for (int b = 0; b < 16; b++)
+        {
+            bool usable = false;
+            for (int c = 0; c < cityBlockWidth * cityBlockHeight && !usable; c++)
+            {
+                int cellX = b / 4 * cityBlockWidth + c % cityBlockWidth, cellY = b % 4 * cityBlockHeight + c / cityBlockWidth;
+                usable = matrix[cellX, cellY] && GetFirstEmptyCellAroundPoint(ref cellX, ref cellY);
+            }
+            if (!usable) citySectorMatrix[b] = int.MaxValue;
+        }
 
         int startingPointIndex = (int)startingPointGrid.x * 4 + (int)startingPointGrid.y;
 

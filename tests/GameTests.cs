@@ -51,10 +51,11 @@ public class GameTests
 
 	static IEnumerable<(int, int)> Around(Transform tile, IEnumerable<Vector3> roads) => roads.Select(d => Program.Cell(tile.position + d));
 
-	[Fact]
-	public void CityIsConnectedAndTiledWithSitesOutsideTheTrucksBlock()
+	// Seed 48 leaves a city block with no street.
+	[Fact(Timeout = 20000)]
+	public async System.Threading.Tasks.Task CityIsConnectedAndTiledWithSitesOutsideTheTrucksBlock()
 	{
-		Program.Start(14);
+		await System.Threading.Tasks.Task.Run(() => Program.Start(48));
 		for (int generation = 0; generation < 2; generation++)
 		{
 			bool[,] street = (bool[,])Private(CityGenerator.Instance, "matrix");
@@ -65,17 +66,15 @@ public class GameTests
 			foreach (Transform tile in tiles.Values)
 				Assert.Equal(Around(tile, new[] { S, W, N, E }).Where(cells.Contains).OrderBy(c => c), Around(tile, roads[tile.gameObject.name].Select(d => tile.rotation * d)).OrderBy(c => c));
 			Assert.Equal(32, children.Count(c => c.GetComponent<PickupZone>() || c.GetComponent<DropOffZone>()));
+			Assert.Equal(cells[0], Program.Cell(Truck.position));
+			(int, int) block((int x, int y) c) => (c.x / 16, c.y / 16);
+			Assert.DoesNotContain(block(cells[0]), children.Where(c => !roads.ContainsKey(c.gameObject.name)).Select(c => block(Program.Cell(c.position))));
+			var reached = new HashSet<(int, int)> { cells[0] };
+			for (int added = 1; added > 0;)
+				added = tiles.Count(t => !reached.Contains(t.Key) && Around(t.Value, new[] { S, W, N, E }).Any(reached.Contains) && reached.Add(t.Key));
+			Assert.Equal(cells.Count, reached.Count);
 			if (generation == 0)
-			{
-				Assert.Equal(cells[0], Program.Cell(Truck.position));
-				(int, int) block((int x, int y) c) => (c.x / 16, c.y / 16);
-				Assert.DoesNotContain(block(cells[0]), children.Where(c => !roads.ContainsKey(c.gameObject.name)).Select(c => block(Program.Cell(c.position))));
-				var reached = new HashSet<(int, int)> { cells[0] };
-				for (int added = 1; added > 0;)
-					added = tiles.Count(t => !reached.Contains(t.Key) && Around(t.Value, new[] { S, W, N, E }).Any(reached.Contains) && reached.Add(t.Key));
-				Assert.Equal(cells.Count, reached.Count);
 				Program.Generate();
-			}
 		}
 	}
 

@@ -179,8 +179,8 @@ public class GameController : MonoBehaviour
 
 	PickupZone GetClosestPickupZone ()
 	{
-		// Resets the history once it has over 20 entries so old zones can be chosen again.
-		if (prevPickups.Count > 20)
+		// Resets the history once it has over 20 entries, or every zone, so old zones can be chosen again.
+		if (prevPickups.Count > 20 || prevPickups.Count >= pickupZones.Count)
 		{
 			prevPickups.Clear();
 		}
@@ -210,13 +210,14 @@ public class GameController : MonoBehaviour
 
 	DropOffZone GetDropOffZone ()
 	{
-		if(prevDropOffZones.Count > 20)
+		if(prevDropOffZones.Count > 20 || prevDropOffZones.Count >= dropOffZones.Count)
 		{
 			prevDropOffZones.Clear();
 		}
 
 		float closestDistance = Mathf.Infinity;
-		DropOffZone closestDropOff = new DropOffZone();
+		// With no unused zone beyond 100, the first unused one is taken.
+		DropOffZone closestDropOff = dropOffZones.Find(p => !prevDropOffZones.Contains(p));
 
         foreach (DropOffZone p in dropOffZones)
         {

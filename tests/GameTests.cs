@@ -249,17 +249,26 @@ public class GameTests
 			zone.transform.position = new Vector3(distance, 0, 0);
 			return zone;
 		}
+		float Chosen(string method) => ((Component)Private(Game, method)).transform.position.x;
 		GameController.dropOffZones.Clear();
 		GameController.dropOffZones.AddRange(new[] { 50, 200, 130, 120 }.Select(Zone<DropOffZone>));
-		Assert.Equal(130, ((DropOffZone)Private(Game, "GetDropOffZone")).transform.position.x);
+		Assert.Equal(130, Chosen("GetDropOffZone"));
 		GameController.dropOffZones.RemoveRange(2, 2);
 		GameController.dropOffZones.Add(Zone<DropOffZone>(180));
-		Assert.Equal(180, ((DropOffZone)Private(Game, "GetDropOffZone")).transform.position.x);
+		Assert.Equal(180, Chosen("GetDropOffZone"));
+		Assert.Equal(200, Chosen("GetDropOffZone"));
+		// None unused lies beyond 100: the first unused is taken; then every zone is used and the history starts again.
+		GameController.dropOffZones.Add(Zone<DropOffZone>(60));
+		Assert.Equal(50, Chosen("GetDropOffZone"));
+		Assert.Equal(180, Chosen("GetDropOffZone"));
 
 		GameController.pickupZones.Clear();
 		GameController.pickupZones.AddRange(Enumerable.Range(1, 22).Select(d => Zone<PickupZone>(d)));
 		for (int call = 1; call <= 21; call++)
-			Assert.Equal(call, ((PickupZone)Private(Game, "GetClosestPickupZone")).transform.position.x);
-		Assert.Equal(1, ((PickupZone)Private(Game, "GetClosestPickupZone")).transform.position.x);
+			Assert.Equal(call, Chosen("GetClosestPickupZone"));
+		Assert.Equal(1, Chosen("GetClosestPickupZone"));
+		GameController.pickupZones.RemoveRange(2, 20);
+		Assert.Equal(2, Chosen("GetClosestPickupZone"));
+		Assert.Equal(1, Chosen("GetClosestPickupZone"));
 	}
 }

@@ -5,7 +5,7 @@ public class CrashSound : MonoBehaviour
 	bool played = false;
 	void OnCollisionEnter(Collision other)
 	{
-		// Returns only for non-Car hits under 10 impulse, so any Car hit plays.
+		// Returns only for non-Car hits under 10 impulse, so any Car hit plays, once.
 		if (other.gameObject.tag != "Car" && other.impulse.magnitude < 10f)
 			return;
 		
@@ -13,5 +13,6 @@ public class CrashSound : MonoBehaviour
 
 
 		GetComponent<AudioSource>().Play();
+		played = true;
 	}
 }

@@ -61,7 +61,7 @@ public class GameController : MonoBehaviour
 		int iTime;
 		int iSeconds;
 		int iMinutes;
-		iTime = Mathf.FloorToInt(timeRemaining);
+		iTime = Mathf.FloorToInt(Mathf.Max(timeRemaining, 0));
 		iMinutes = Mathf.FloorToInt(iTime / 60f);
 		iSeconds = iTime % 60;
 		timeLabel.text = iMinutes.ToString() + ":" + iSeconds.ToString("00");

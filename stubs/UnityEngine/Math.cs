@@ -63,6 +63,7 @@ namespace UnityEngine
 	{
 		public const float Infinity = float.PositiveInfinity;
 		public static float Floor(float f) => (float)Math.Floor(f);
+		public static float Max(float a, float b) => Math.Max(a, b);
 		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		public static float Clamp01(float value) => Math.Clamp(value, 0f, 1f);
 	}

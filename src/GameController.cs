@@ -141,7 +141,7 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	public void CompleteDropOff (int furnitureRemaining)
 	{
-		float furniturePercent = (float) furnitureRemaining / (float) amountOfFurniture;
+		float furniturePercent = (float) furnitureRemaining / amountOfFurniture;
 
 		int finalScore = (int) ((furnitureRemaining * furniturePercent * amountOfFurniture) * 100);
 

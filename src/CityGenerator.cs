@@ -297,21 +297,21 @@ public class CityGenerator : MonoBehaviour
     /// <summary>
     /// Chooses a block among those with the fewest special areas, never the starting block.
     /// </summary>
-    private void GetRandomQuadrantForSpecialArea(int[] matrix, int startingPointIndex, out int x, out int y)
+    private void GetRandomQuadrantForSpecialArea(int[] citySectorMatrix, int startingPointIndex, out int x, out int y)
     {
-        var min = matrix.Min();
+        var min = citySectorMatrix.Min();
         // When the starting block is the only least-filled one, it is raised and min with it, so
         // other blocks become eligible and the loop can end.
-        if(matrix.Where(k => k == min).Count() == 1)
+        if(citySectorMatrix.Where(k => k == min).Count() == 1)
         {
-            matrix[startingPointIndex] = ++min;
+            citySectorMatrix[startingPointIndex] = ++min;
         }
 
         x = Random.Range(0, 4);
         y = Random.Range(0, 4);
 
         var index = x * 4 + y;
-        while (matrix[index] > min || index == startingPointIndex)
+        while (citySectorMatrix[index] > min || index == startingPointIndex)
         {
             x = Random.Range(0, 4);
             y = Random.Range(0, 4);
